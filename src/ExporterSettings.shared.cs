@@ -26,8 +26,8 @@ namespace TalneVel
         private static bool m_OpenSetup = false;
 
         /// <summary>
-        /// Set to false at the start of Deserialize, even when reading fails and the defaults are
-        /// put back.
+        /// Set to false at the start of Deserialize, and back to true when reading fails and the
+        /// defaults are put back.
         /// </summary>
         internal bool UsingDefaults = true;
 
@@ -215,6 +215,7 @@ namespace TalneVel
                 }
                 catch (Exception)
                 {
+                    this.UsingDefaults = true;
                     this.ConnectionSettings = new CB_Box.Box.ConnectionSettings();
                     this.Log = false;
                     this.RetryDelay = 30;

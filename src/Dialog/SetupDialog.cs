@@ -9,14 +9,14 @@ using System.Windows.Forms;
 using GALRANIA.Common;
 using System.IO;
 
-using SolleTo.Box;
+using CB_Box.Box;
 using TalneVel.Setup;
 
 namespace TalneVel.Dialog
 {
 	internal class SetupDialog : System.Windows.Forms.Form
 	{
-		internal SetupDialog( GALRANIA.Common.Kofax.KfxReleaseSettings releaseSettings, SolleTo.Box.ConnectionSettings connectionSettings )
+		internal SetupDialog( GALRANIA.Common.Kofax.KfxReleaseSettings releaseSettings, CB_Box.Box.ConnectionSettings connectionSettings )
 		{
 			InitializeComponent();
 
@@ -63,9 +63,9 @@ namespace TalneVel.Dialog
 
 		private string[] m_IndexFields = new string[0];
 
-		private readonly SolleTo.Box.BoxConnector m_Box = new SolleTo.Box.BoxConnector();
+		private readonly CB_Box.Box.BoxConnector m_Box = new CB_Box.Box.BoxConnector();
 
-		private SolleTo.Box.ConnectionSettings m_ConnectionSettings;
+		private CB_Box.Box.ConnectionSettings m_ConnectionSettings;
 
 		private System.ComponentModel.IContainer components;
 
@@ -749,7 +749,7 @@ namespace TalneVel.Dialog
 				// up, leaves an empty list instead of the fields of the previous template.
 				m_IndexFields = new string[ 0 ];
 
-				SolleTo.Box.Template template = null;
+				CB_Box.Box.Template template = null;
 
 				// A selected item is preferred. Otherwise the template is matched by comparing the
 				// combo text with each item's ToString.
@@ -759,7 +759,7 @@ namespace TalneVel.Dialog
 				}
 				else if( string.Empty != lstTemplate.Text )
 				{
-					foreach( SolleTo.Box.Template item in lstTemplate.Items )
+					foreach( CB_Box.Box.Template item in lstTemplate.Items )
 					{
 						if( lstTemplate.Text == item.ToString() )
 						{
@@ -774,7 +774,7 @@ namespace TalneVel.Dialog
 				{
 					List<string> indexFields = new List<string>();
 
-					foreach( SolleTo.Box.IndexField field in m_Box.GetIndexFields( template ) )
+					foreach( CB_Box.Box.IndexField field in m_Box.GetIndexFields( template ) )
 					{
 						indexFields.Add( field.Name );
 					}

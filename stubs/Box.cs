@@ -191,9 +191,14 @@ namespace CB_Box.Box
             var lines = new List<string> { "Description=" + description, "MimeType=" + mimeType };
             foreach (var field in metadata)
             {
-                var value = this.m_Fields.Any(indexField => indexField.Name == field.Key && indexField.IsDate)
-                    ? DateTime.ParseExact(field.Value, format, CultureInfo.InvariantCulture).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
-                    : field.Value;
+                var value = field.Value;
+                DateTime date;
+                if (this.m_Fields.Any(indexField => indexField.Name == field.Key && indexField.IsDate))
+                {
+                    if (!DateTime.TryParseExact(field.Value, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                        throw new FormatException(string.Format("The value \"{0}\" of the date field {1} doesn't fit the date format {2}.", field.Value, field.Key, dateFormat));
+                    value = date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                }
                 lines.Add(field.Key + "=" + value);
             }
 

@@ -90,7 +90,7 @@ namespace TalneVel.Tests
                 Assert.Equal(new[] { Success, Success, Failure, Failure, Success }, host.Export(host.Document("A1"), bad, host.Document("A3")));
 
                 Assert.Equal(new[] { "Batch7_1.TIF", "Batch7_1.TIF.metadata" }, Directory.GetFiles(Path.Combine(host.Account, "Invoices")).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
-                Assert.Single(bad.Messages);
+                Assert.Contains("The value \"2.1.2026\" of the date field Date doesn't fit the date format YYYYMMDD.", Assert.Single(bad.Messages));
             }
         }
 

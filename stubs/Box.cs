@@ -96,7 +96,7 @@ namespace CB_Box.Box
 
     public class BoxConnector
     {
-        public const string AccountVariable = "BOX_ACCOUNT_FOLDER";
+        private const string AccountVariable = "BOX_ACCOUNT_FOLDER";
 
         private string m_Account;
         private string m_Log = string.Empty;

@@ -182,6 +182,9 @@ namespace Kofax.ReleaseLib
 
         public string BatchName { get; }
         public ImageFiles ImageFiles { get; } = new ImageFiles();
+        /// <summary>
+        /// The host's PDF of the document; here the document's image file stands for it.
+        /// </summary>
         public string KofaxPDFFileName { get; }
         public Values Values { get; } = new Values();
         public List<string> Messages { get; } = new List<string>();

@@ -37,7 +37,9 @@ namespace TalneVel.Tests
                 Assert.Equal(File.ReadAllText(host.Image), File.ReadAllText(second));
                 Assert.Equal(new[] { "Description=Bob", "MimeType=image/tiff", "Customer=Bob", "Date=2026-01-02" }, File.ReadAllLines(second + ".metadata"));
                 Assert.True(File.Exists(Path.Combine(host.Account, "Invoices", "Batch7_1_A1.TIF")));
-                Assert.Contains("UploadFile", File.ReadAllText(Path.Combine(host.Folder, "BoxKC", "ExportLogDirectory", "Box.log")));
+                var log = File.ReadAllLines(Path.Combine(host.Folder, "BoxKC", "ExportLogDirectory", "Box.log"));
+                Assert.Equal(2, log.Count(line => line.Contains(" UploadFile: ")));
+                Assert.EndsWith(" Close", log.Last());
                 Assert.Equal(temporary, Directory.GetFiles(Path.GetTempPath(), "*.tif"));
             }
         }

@@ -128,7 +128,8 @@ namespace CB_Box.Box
 
             this.m_Account = account;
             this.m_Settings = settings;
-            this.MainFolder = new Folder(new DirectoryInfo(account).Name, new DirectoryInfo(account).Name);
+            var name = new DirectoryInfo(account).Name;
+            this.MainFolder = new Folder(name, name);
             this.Connected = settings.Connected = true;
         }
 

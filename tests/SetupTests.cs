@@ -113,9 +113,9 @@ namespace TalneVel.Tests
                         Assert.Equal(new[] { "Contracts", "Invoices" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(node => node.Text));
                         tree.SelectedNode = tree.Nodes[0].Nodes[0];
                         Assert.Equal("box/Contracts", browse.Folder);
-                        Host.Click(browse, "btnCancel");
+                        Host.Click(browse, "btnOK");
                     });
-                    Assert.Equal("box/Invoices/2026", dialog.Folder);
+                    Assert.Equal("box/Contracts", dialog.Folder);
                     Host.Click(dialog, "btnCancel");
                 });
             }

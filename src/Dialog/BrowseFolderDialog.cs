@@ -8,8 +8,9 @@ namespace TalneVel.Dialog
 	public class BrowseFolderDialog : Form
 	{
 		/// <summary>
-		/// Reading gives the selected node's path, or empty if nothing is selected. Setting only
-		/// presets the path that is restored when the dialog loads.
+		/// Reading gives the path of the node selected last, also once the dialog has closed, or
+		/// empty if nothing was selected. Setting only presets the path that is restored when the
+		/// dialog loads.
 		/// </summary>
 		internal string Folder
 		{
@@ -19,7 +20,7 @@ namespace TalneVel.Dialog
 				{
 					return ((CB_Box.Box.Folder)lstFolders.SelectedNode.Tag).Path;
 				}
-				return string.Empty;
+				return m_SelectedFolder;
 			}
 			set { m_Folder = value; }
 		}
@@ -116,6 +117,12 @@ namespace TalneVel.Dialog
 			}
 		}
 
+		private void lstFolders_AfterSelect(object sender, TreeViewEventArgs e)
+		{
+			// Kept here: under Mono the tree loses its selection with its window when the dialog closes.
+			m_SelectedFolder = ((CB_Box.Box.Folder)e.Node.Tag).Path;
+		}
+
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing && (components != null))
@@ -167,6 +174,7 @@ namespace TalneVel.Dialog
 			lstFolders.Size = new System.Drawing.Size(282, 361);
 			lstFolders.TabIndex = 0;
 			lstFolders.BeforeExpand += new TreeViewCancelEventHandler(lstFolders_BeforeExpand);
+			lstFolders.AfterSelect += new TreeViewEventHandler(lstFolders_AfterSelect);
 			// 
 			// BrowseFolderDialog
 			// 
@@ -191,6 +199,7 @@ namespace TalneVel.Dialog
 
 		readonly BoxConnector m_Connector;
 		private string m_Folder;
+		private string m_SelectedFolder = string.Empty;
 
 		private System.ComponentModel.IContainer components;
 		private Button btnOK;

@@ -25,11 +25,16 @@ namespace TalneVel.Example
                 }
                 case "action" when args.Length >= 3:
                 {
-                    var action = (KfxActionValue)Enum.Parse(typeof(KfxActionValue), args[1]);
+                    // The host raises one action after another on the same setup script.
                     var setup = new ExporterSetup { SetupData = new ReleaseSetupData(args[2], args.Skip(3)) };
-                    string str1 = string.Empty, str2 = string.Empty;
-                    Console.WriteLine("ActionEvent: " + setup.ActionEvent(ref action, ref str1, ref str2));
-                    Print(setup.SetupData.ErrorLog, "error log");
+                    foreach (var name in args[1].Split(','))
+                    {
+                        var action = (KfxActionValue)Enum.Parse(typeof(KfxActionValue), name);
+                        string str1 = string.Empty, str2 = string.Empty;
+                        int errors = setup.SetupData.ErrorLog.Count;
+                        Console.WriteLine("ActionEvent " + name + ": " + setup.ActionEvent(ref action, ref str1, ref str2));
+                        Print(setup.SetupData.ErrorLog.Skip(errors), "error log");
+                    }
                     return 0;
                 }
                 case "release" when args.Length >= 3:
@@ -62,7 +67,7 @@ namespace TalneVel.Example
                 }
                 default:
                     Console.Error.WriteLine("usage: Example setup <batch-class file> <index field>...");
-                    Console.Error.WriteLine("       Example action <action name> <batch-class file> <index field>...");
+                    Console.Error.WriteLine("       Example action <action name>[,<action name>...] <batch-class file> <index field>...");
                     Console.Error.WriteLine("       Example release <batch-class file> <batch name> \"<image file>;<field>=<value>;...\"...");
                     return 2;
             }

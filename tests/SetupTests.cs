@@ -72,6 +72,16 @@ namespace TalneVel.Tests
                 Assert.Equal(45, saved.ConnectionSettings.Timeout);
                 Assert.Equal(12, saved.RetryDelay);
                 Assert.True(saved.Log);
+
+                // Both sign-ins fail on Load: each message is shown, and the dialog closes unsaved.
+                var before = File.ReadAllText(host.BatchFile);
+                Environment.SetEnvironmentVariable("BOX_ACCOUNT_FOLDER", Path.Combine(host.Folder, "gone"));
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (sender, e) => Application.OpenForms.OfType<Form>().FirstOrDefault(form => form.Visible && !(form is SetupDialog))?.Close();
+                timer.Start();
+                Assert.Equal(KfxReturnValue.KfxReturnValueOk, new ExporterSetup { SetupData = host.Setup() }.RunUI());
+                timer.Dispose();
+                Assert.Equal(before, File.ReadAllText(host.BatchFile));
             }
         }
 

@@ -222,7 +222,7 @@ namespace TalneVel.Dialog
 			GALRANIA.Common.Activation.Deactivated += OnRefreshActivated;
 
 			// If the first connection attempt fails, the saved tokens are cleared and the
-			// connection is tried once more. A second failure is not caught and leaves Load.
+			// connection is tried once more. A second failure is shown too, and the form closes below.
 			try
 			{
 				Connect();
@@ -233,7 +233,14 @@ namespace TalneVel.Dialog
 
 				m_ConnectionSettings.SaveTokens( "", "" );
 
-				Connect();
+				try
+				{
+					Connect();
+				}
+				catch( Exception retryEx )
+				{
+					MessageBox.Show( retryEx.Message );
+				}
 			}
 
 			// When there is still no connection, the form is moved off screen and made invisible

@@ -318,12 +318,14 @@ namespace TalneVel
                 
                 this.FieldMapping = dialog.FieldMapping;
                 this.DateFormat = dialog.DateFormat;
+                dialog.Dispose();
 
                 this.Save();
 
                 return true;
             }
 
+            dialog.Dispose();
             return false;
         }
 

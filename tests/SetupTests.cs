@@ -73,7 +73,7 @@ namespace TalneVel.Tests
                 Assert.Equal(12, saved.RetryDelay);
                 Assert.True(saved.Log);
 
-                // Both sign-ins fail on Load: each message is shown, and the dialog closes unsaved.
+                // Both sign-ins fail on Load: once their messages are closed, the dialog closes unsaved.
                 var before = File.ReadAllText(host.BatchFile);
                 Environment.SetEnvironmentVariable("BOX_ACCOUNT_FOLDER", Path.Combine(host.Folder, "gone"));
                 var timer = new Timer { Interval = 50 };

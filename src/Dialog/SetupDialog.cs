@@ -28,11 +28,11 @@ namespace TalneVel.Dialog
 
 			lstTifFormat.Items.AddRange( releaseSettings.ImageMultiPageFileFormats );
 
-			m_IndexFieldNames = releaseSettings.DocumentIndexFields;
+			m_DocumentIndexFields = releaseSettings.DocumentIndexFields;
 
 			// Each index field gets "@" plus its own name as its sample value. These values feed
 			// the menus and the preview.
-			m_IndexFieldValues = m_IndexFieldNames.Select( fieldName => new GALRANIA.Common.Kofax.KfxIndexValue( fieldName.Name, "@" + fieldName.Name ) ).ToArray();
+			m_IndexFieldValues = m_DocumentIndexFields.Select( field => new GALRANIA.Common.Kofax.KfxIndexValue( field.Name, "@" + field.Name ) ).ToArray();
 
 			EvaluateFileName.Instance.UpdateMenu( popupMenuFileName, new EventHandler( popupMenuFileName_ItemClick ), m_IndexFieldValues );
 
@@ -49,7 +49,7 @@ namespace TalneVel.Dialog
 			lstDescription.Items.AddRange( descriptionFields.ToArray() );
 		}
 
-		private readonly GALRANIA.Common.Kofax.KfxIndexField[] m_IndexFieldNames = new GALRANIA.Common.Kofax.KfxIndexField[0];
+		private readonly GALRANIA.Common.Kofax.KfxIndexField[] m_DocumentIndexFields = new GALRANIA.Common.Kofax.KfxIndexField[0];
 		private readonly GALRANIA.Common.Kofax.KfxIndexValue[] m_IndexFieldValues = new GALRANIA.Common.Kofax.KfxIndexValue[0];
 
 		private string m_CaptionFormat;
@@ -61,7 +61,7 @@ namespace TalneVel.Dialog
 
 		private readonly DateTime m_SetupStart;
 
-		private string[] m_IndexFields = new string[0];
+		private string[] m_TemplateFields = new string[0];
 
 		private readonly CB_Box.Box.BoxConnector m_Box = new CB_Box.Box.BoxConnector();
 
@@ -666,7 +666,7 @@ namespace TalneVel.Dialog
 		{
 			// Index -1 marks a new entry. The current mappings are passed so that the dialog can
 			// see the existing entries.
-			IndexFieldMappingDialog dlg = new IndexFieldMappingDialog( m_IndexFields, m_IndexFieldNames, FieldMapping, -1 );
+			IndexFieldMappingDialog dlg = new IndexFieldMappingDialog( m_TemplateFields, m_DocumentIndexFields, FieldMapping, -1 );
 
 			if( DialogResult.OK == dlg.ShowDialog() )
 			{
@@ -682,7 +682,7 @@ namespace TalneVel.Dialog
 		{
 			if( null != lstMapping.SelectedItem )
 			{
-				IndexFieldMappingDialog dlg = new IndexFieldMappingDialog( m_IndexFields, m_IndexFieldNames, FieldMapping, lstMapping.SelectedIndex );
+				IndexFieldMappingDialog dlg = new IndexFieldMappingDialog( m_TemplateFields, m_DocumentIndexFields, FieldMapping, lstMapping.SelectedIndex );
 
 				if( DialogResult.OK == dlg.ShowDialog() )
 				{
@@ -754,7 +754,7 @@ namespace TalneVel.Dialog
 			{
 				// Resetting the list first means that having no template, or failing to look one
 				// up, leaves an empty list instead of the fields of the previous template.
-				m_IndexFields = new string[ 0 ];
+				m_TemplateFields = new string[ 0 ];
 
 				CB_Box.Box.Template template = null;
 
@@ -786,7 +786,7 @@ namespace TalneVel.Dialog
 						indexFields.Add( field.Name );
 					}
 
-					m_IndexFields = indexFields.ToArray();
+					m_TemplateFields = indexFields.ToArray();
 				}
 			}
 			catch( Exception ex )

@@ -332,12 +332,10 @@ namespace TalneVel.Dialog
 
 					Cursor.Current = Cursors.WaitCursor;
 
-					string sProjectName = string.Empty;
-
 					// Clearing the tokens forces a fresh login.
 					m_ConnectionSettings.SaveTokens( "", "" );
 
-					m_Box.Open( sProjectName, m_ConnectionSettings, 0, true );
+					m_Box.Open( string.Empty, m_ConnectionSettings, 0, true );
 				}
 				catch( Exception ex )
 				{

@@ -1143,9 +1143,9 @@ namespace TalneVel.Dialog
 			this.btnHelp.Text = "Help";
 			this.btnHelp.UseVisualStyleBackColor = true;
 			this.btnHelp.Click += new System.EventHandler(this.btnHelp_Click);
-			this.popupMenuFileName.Name = "popupMenuSubject";
+			this.popupMenuFileName.Name = "popupMenuFileName";
 			this.popupMenuFileName.Size = new System.Drawing.Size(61, 4);
-			this.popupMenuDateFormat.Name = "popupMenuSubject";
+			this.popupMenuDateFormat.Name = "popupMenuDateFormat";
 			this.popupMenuDateFormat.Size = new System.Drawing.Size(61, 4);
 			this.timerInit.Tick += new System.EventHandler(this.timerInit_Tick);
 			this.txtRetryDelay.Location = new System.Drawing.Point(123, 38);

@@ -44,7 +44,7 @@ namespace TalneVel
         /// -1 means no TIFF format has been chosen; it is also the value restored when reading
         /// fails.
         /// </summary>
-        internal int TifFormat = -1;
+        internal int TifFormat = TifFoldinFormat.TifFoldinFormat_None;
         internal string Folder = String.Empty;
         internal string FileName = String.Empty;
         internal string Description = String.Empty;
@@ -220,7 +220,7 @@ namespace TalneVel
                     this.Log = false;
                     this.RetryDelay = 30;
                     this.FileType = ImageFileType.Pdf;
-                    this.TifFormat = -1;
+                    this.TifFormat = TifFoldinFormat.TifFoldinFormat_None;
                     this.Folder = String.Empty;
                     this.FileName = String.Empty;
                     this.Description = String.Empty;

@@ -125,13 +125,13 @@ namespace TalneVel.Dialog
 				if( -1 != lstTifFormat.SelectedIndex )
 					return ((GALRANIA.Common.Kofax.KfxImageFileFormat)lstTifFormat.SelectedItem).ImageFormat;
 
-				return -1;
+				return TifFoldinFormat.TifFoldinFormat_None;
 			}
 			set
 			{
 				// When no format is stored (-1), format 5 is tried first and then 0. A stored
 				// format missing from the list leaves the selection unchanged.
-				if( -1 != value )
+				if( TifFoldinFormat.TifFoldinFormat_None != value )
 				{
 					SelectTifFormat(value);
 				}
@@ -539,7 +539,7 @@ namespace TalneVel.Dialog
 				throw new Exception( "Invalid File name." );
 			}
 
-			if( ExporterSettings.ImageFileType.Tif == FileType && -1 == TifFormat )
+			if( ExporterSettings.ImageFileType.Tif == FileType && TifFoldinFormat.TifFoldinFormat_None == TifFormat )
 			{
 				lstTifFormat.Focus();
 
